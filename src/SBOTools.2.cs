@@ -100,7 +100,7 @@ namespace LorriNo
                     SAPbobsCOM.Recordset rs = (SAPbobsCOM.Recordset)SBOcomp.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
                     //je recherche l'Id de la requête dans la table GenericQuery OUQR
                     rs.DoQuery("SELECT IntrnalKey FROM OUQR WHERE QName='" + Objets.StrClean(QueryName) + "'");
-                    if (rs.EoF) { Marshal.ReleaseComObject(rs); return -1; }
+                    if (rs.EoF) { ReleaseComObject(rs); return -1; }
                     QryId = Convert.ToInt32(rs.Fields.Item("IntrnalKey").Value);
 
                     //Si un Form et Item sont spécifiés, on associe cette requête persnalisée à l'Element Form::Item::Col
@@ -145,14 +145,14 @@ namespace LorriNo
                         if (rs.EoF) { mret = objFS.Add(); } else { mret = objFS.Update(); }
                         if (mret != 0)
                         {
-                            Marshal.ReleaseComObject(objFS);
-                            Marshal.ReleaseComObject(rs);
+                            ReleaseComObject(objFS);
+                            ReleaseComObject(rs);
                             return -1;
                         }
 
-                        Marshal.ReleaseComObject(objFS);
+                        ReleaseComObject(objFS);
                     }
-                    Marshal.ReleaseComObject(rs);
+                    ReleaseComObject(rs);
                     return 0;
                 }
                 /// <summary>
@@ -273,8 +273,8 @@ namespace LorriNo
                     // they are kept or lost together.
                     if (TransactionStarted) {SBOcomp.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_Commit);}
 
-                    if (docsrc != null) { Marshal.ReleaseComObject(docsrc); };
-                    if (doc != null) { Marshal.ReleaseComObject(doc); }
+                    if (docsrc != null) { ReleaseComObject(docsrc); };
+                    if (doc != null) { ReleaseComObject(doc); }
 
                     return lrt;
                 }

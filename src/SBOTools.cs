@@ -323,7 +323,7 @@ namespace LorriNo
                     pCLB.Items.Add(ors.Fields.Item("WhsName").Value.ToString(), false);
                     ors.MoveNext();
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ors);
+                ReleaseComObject(ors);
             }
         }
         public static void CLBLoadZU(CheckedListBox pCLB, string idTable)
@@ -345,11 +345,11 @@ namespace LorriNo
                 }
                 // The recordset is released on both the normal and the error path; errors go to
                 // the status bar instead of propagating.
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ors);
+                ReleaseComObject(ors);
             }
             catch (Exception ex)
             {
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ors);
+                ReleaseComObject(ors);
                 SetStatusBarMessage("SBOTools : CLBLoadZU : " + ex.Message);
             }
         }
@@ -366,7 +366,7 @@ namespace LorriNo
                     pCB.Items.Add(ors.Fields.Item("ListName").Value.ToString());
                     ors.MoveNext();
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ors);
+                ReleaseComObject(ors);
             }
         }
         /// <summary>
@@ -573,7 +573,7 @@ namespace LorriNo
                         pSBOform.Items.Item("1").Click();
                     }
                 }
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(ors);
+                ReleaseComObject(ors);
                 return pFrmDevisUID;
             }
 
