@@ -18,11 +18,11 @@ namespace LorriNo
         public string PickerClicked_ItemUID;
         public string PickerClicked_ColUID;
         public int PickerClicked_Row;
-        protected string XMLFile;
+        private readonly string _XMLFile;
 
         public clsSBOForms(string pXMLFile)
         {
-            XMLFile = pXMLFile;
+            _XMLFile = pXMLFile;
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace LorriNo
         /// </summary>
         public virtual string Load(string pFormUID)
         {
-            return SBOTools.UI.Forms.LoadFromXML(XMLFile, pFormUID);
+            return SBOTools.UI.Forms.LoadFromXML(_XMLFile, pFormUID);
         }
 
         public virtual void ItemEvent(ref object pVal, ref bool BubbleEvent) { }

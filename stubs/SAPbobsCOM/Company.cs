@@ -160,7 +160,6 @@ namespace SAPbobsCOM
         private readonly Fields _f;
         private readonly int _i;
         internal Field(Fields pF, int pI) { _f = pF; _i = pI; }
-        public string Name { get { return _f.Names[_i]; } }
         // A NULL column reads as an empty string, as the DI API returns it.
         public object Value
         {

@@ -150,7 +150,7 @@ namespace SAPbouiCOM
         internal bool RaiseFormData(Form f, BoEventTypes pType, bool pBefore)
         {
             bool bubble = true;
-            BusinessObjectInfo e = new BusinessObjectInfo { FormUID = f.UniqueID, FormTypeEx = f.TypeEx, EventType = pType, BeforeAction = pBefore };
+            BusinessObjectInfo e = new BusinessObjectInfo { FormUID = f.UniqueID, EventType = pType, BeforeAction = pBefore };
             if (FormDataEvent != null && Passes(pType, f.TypeEx)) FormDataEvent(ref e, ref bubble);
             return bubble;
         }
@@ -205,7 +205,6 @@ namespace SAPbouiCOM
     public class BusinessObjectInfo
     {
         public string FormUID { get; internal set; }
-        public string FormTypeEx { get; internal set; }
         public BoEventTypes EventType { get; internal set; }
         public bool BeforeAction { get; internal set; }
     }

@@ -10,7 +10,6 @@ namespace SAPbouiCOM
     {
         internal readonly List<Form> L = new List<Form>();
         public Form ActiveForm { get; private set; }
-        public int Count { get { return L.Count; } }
         public Form Item(object Index)
         {
             Form f = L.Find(o => o.UniqueID == Convert.ToString(Index));
@@ -236,7 +235,6 @@ namespace SAPbouiCOM
     public class UserDataSources
     {
         internal readonly List<UserDataSource> L = new List<UserDataSource>();
-        public int Count { get { return L.Count; } }
         public UserDataSource Item(object Index)
         {
             UserDataSource d = Index is int ? L[(int)Index] : L.Find(o => o.UID == Convert.ToString(Index));
