@@ -229,7 +229,7 @@ namespace LorriNo
 
         public partial class UI
         {
-            // Drapeau de gestion des pickers lu et remis à faux par SBOapp_ItemEvent
+            // Drapeau de gestion des pickers lu par SBOapp_ItemEvent
             private static bool ab = true;
 
             internal static void AddEventHandlers()

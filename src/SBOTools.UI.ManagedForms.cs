@@ -79,10 +79,8 @@ namespace LorriNo
 									{
 										if (pVal.EventType == SAPbouiCOM.BoEventTypes.et_PICKER_CLICKED)
 										{
-												// The flag is cleared on the after-action picker
-												// click, so this block does nothing more until the
-												// flag is set again.
-												ab = false;
+												// The picker was kept before the action; the next
+												// activation calls PickerEvent.
 										}
 										else if (pVal.EventType == SAPbouiCOM.BoEventTypes.et_FORM_ACTIVATE && MyForm.PickerClicked)
 										{

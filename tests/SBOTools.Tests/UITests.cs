@@ -75,13 +75,17 @@ namespace SBOTools.Tests
         }
 
         [Fact]
-        public void PickerEventFollowsAPickerAndTheChosenValueLandsInTheUserDataSource()
+        public void PickerEventFollowsEachPickerAndTheChosenValueLandsInTheUserDataSource()
         {
             var f = Connected.NewForm(true);
             f.SBOForm.Edit("6").Value = "C00";
             f.SBOForm.Edit("6").ClickPicker();
             Assert.Equal("C001", f.SBOForm.DataSources.UserDataSources.Item("UD_CLI").ValueEx);
-            Assert.Contains("picker 6  -1", f.Events);
+            Assert.Equal(new[] { "picker 6  -1" }, f.Events.FindAll(e => e.StartsWith("picker")));
+            f.SBOForm.Edit("8").Value = "0";
+            f.SBOForm.Edit("8").ClickPicker();
+            Assert.Equal("01", f.SBOForm.DataSources.UserDataSources.Item("UD_WHS").ValueEx);
+            Assert.Equal(new[] { "picker 6  -1", "picker 8  -1" }, f.Events.FindAll(e => e.StartsWith("picker")));
         }
 
         [Fact]
