@@ -111,10 +111,10 @@ namespace LorriNo
                         {
                             SAPbobsCOM.Recordset rsTable = (SAPbobsCOM.Recordset)SBOcomp.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
                             rsTable.DoQuery("SELECT CAST(11000+TblNum AS VARCHAR(5)) AS FormID FROM OUTB WHERE TableName='" + Objets.StrClean(Form.Substring(1)) + "'");
-                            // An unknown user table throws rather than returning -1, and rs is not
-                            // released on this path.
-                            if (rsTable.EoF) { throw new Exception("Impossible d'affecter la requête " + QueryName + " à la table " + Form + " : Table utilisateur inexistante"); }
+                            // An unknown user table throws rather than returning -1.
+                            if (rsTable.EoF) { ReleaseComObject(rsTable); ReleaseComObject(rs); throw new Exception("Impossible d'affecter la requête " + QueryName + " à la table " + Form + " : Table utilisateur inexistante"); }
                             Form = Convert.ToString(rsTable.Fields.Item(0).Value);
+                            ReleaseComObject(rsTable);
                             Col = Item;// pour une table : Item contient la zone de recherche associée persnalisée Form/Item/Colonne pour la table correspodant à la Form
                             Item = "3";
                         }
@@ -243,9 +243,9 @@ namespace LorriNo
                     }
                     if (lrt != 0)
                     {
-                        // On failure the error code from Add/Update is returned unchanged; the COM
-                        // objects docsrc and doc are not released on this path.
+                        // On failure the error code from Add/Update is returned unchanged.
                         if (TransactionStarted) { SBOcomp.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack); }
+                        ReleaseComObject(docsrc); ReleaseComObject(doc);
                         return lrt;
                     }
 
@@ -263,9 +263,10 @@ namespace LorriNo
                         if (lrt != 0)
                         {
                             // Before rollback the realigned document that failed is written to
-                            // c:\errdoc.xml.
-                            SAPbobsCOM.Documents doc4 = doc; string fichier = "c:\\errdoc.xml"; doc4.SaveXML(ref fichier);
+                            // errdoc.xml in the TEMP folder.
+                            SAPbobsCOM.Documents doc4 = doc; string fichier = System.Environment.GetEnvironmentVariable("TEMP") + "\\errdoc.xml"; doc4.SaveXML(ref fichier);
                             if (TransactionStarted) { SBOcomp.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack); }
+                            ReleaseComObject(docsrc); ReleaseComObject(doc);
                             return lrt;
                         }
                     }
@@ -289,7 +290,9 @@ namespace LorriNo
 
                     AddLog("CorrigeDoc : DocSource.Lines.Count=" + pDocSource.Lines.Count.ToString() + ", DocDest.Lines.Count=" + pDocDest.Lines.Count.ToString(), LogTypes.LocalDB);
 
-                    for (i = 0; i <= scount-1; i++)
+                    // Source lines left once every destination line is used were not created: the
+                    // realignment stops there rather than point the cursor past the last line.
+                    for (i = 0; i <= scount-1 && d < pDocDest.Lines.Count; i++)
                     {
                         AddLog("CorrigeDoc : Ligne #" + i.ToString() + " : DocSource.SetCurrentLine", LogTypes.LocalDB);
                         pDocSource.Lines.SetCurrentLine(i);
@@ -315,6 +318,7 @@ namespace LorriNo
                             if (d < pDocDest.Lines.Count) { pDocDest.Lines.SetCurrentLine(d); }
                             NonConforme = true;
                         }
+                        if (d >= pDocDest.Lines.Count) { break; }
 
                         for (j = 0; j <= srcdocline.GetInterface("IDocument_Lines").GetProperties().Length - 1; j++)
                         {

@@ -421,7 +421,7 @@ namespace LorriNo
 							var EventFilters = UI.SBOApp.GetFilter();
 
 							//You can't add a blank or empty value or assigned it to another variable
-							if (EventFilters.Count > 1)
+							if (EventFilters.Count > 0)
 							{
 								var RefEventFilter = EventFilters.Add(SAPbouiCOM.BoEventTypes.et_ALL_EVENTS);
 								RefEventFilter.AddEx(Conversions.ToString(strFormTypeEx));
@@ -562,6 +562,7 @@ namespace LorriNo
 						//Ligne suivante...
 						oRcsData.MoveNext();
 					}
+					ReleaseComObject(oRcsData);
 					strXML += "</action></ValidValues></specific>";
 					strXML += "</item>";
 					strXML += "</action></items>";
@@ -577,7 +578,7 @@ namespace LorriNo
 					//utilise le retour comme info
 					if (strSQLErr.Replace(" ", "").Contains("<result><errors/></result>") == false)
 					{
-						Objets.FileWrite("c:\\dbg_LoadValidValues_" + Objets.CleanNomChamp(pItemUID) + ".xml", strXML);
+						Objets.FileWrite(System.Environment.GetEnvironmentVariable("TEMP") + "\\dbg_LoadValidValues_" + Objets.CleanNomChamp(pItemUID) + ".xml", strXML);
 						throw ( new Exception("Une erreur s'est produite lors du chargement des valeurs de la combobox " + pItemUID + "\r\n\r\nDétails : \r\n" + strSQLErr));
 					}
 
@@ -625,6 +626,7 @@ namespace LorriNo
 						//Ligne suivante...
 						oRcsData.MoveNext();
 					}
+					ReleaseComObject(oRcsData);
 				}
 
 				/// <summary>

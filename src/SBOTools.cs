@@ -59,9 +59,11 @@ namespace LorriNo
                             IXVINOR_ClassLib.Objets.LocalSaveSetting(MyProject.Application.Info.ProductName, "AuthSQL", "User", value);
                         break;
                     // Database and Auto both write to the table while the company is connected,
-                    // and fall back to the global registry otherwise. A value saved in Auto mode
-                    // is therefore not in the local registry, which the getter reads first.
+                    // and fall back to the global registry otherwise. Auto also writes the local
+                    // registry, which its getter reads first.
                     case var case3 when case3 == SBOTools.enSQLSaveMode.Database || case3 == SBOTools.enSQLSaveMode.Auto:
+                        if (case3 == SBOTools.enSQLSaveMode.Auto)
+                            IXVINOR_ClassLib.Objets.LocalSaveSetting(MyProject.Application.Info.ProductName, "AuthSQL", "User", value);
                         if (SBOcomp != null && SBOcomp.Connected)
                         {
                             if (!InitIXVINOR_SBOTSQL())
@@ -149,6 +151,9 @@ namespace LorriNo
                         IXVINOR_ClassLib.Objets.LocalSaveSetting(MyProject.Application.Info.ProductName, "AuthSQL", "Password", IXVINOR_ClassLib.Objets.StrCrypt(value, Conversions.ToString(Key)));
                         break;
                     case var case1 when case1 == enSQLSaveMode.Database || case1 == enSQLSaveMode.Auto:
+                        // Auto also writes the local registry, which its getter reads first.
+                        if (case1 == enSQLSaveMode.Auto)
+                            IXVINOR_ClassLib.Objets.LocalSaveSetting(MyProject.Application.Info.ProductName, "AuthSQL", "Password", IXVINOR_ClassLib.Objets.StrCrypt(value, Conversions.ToString(Key)));
                         if (SBOcomp != null && SBOcomp.Connected)
                         {
                             if (!InitIXVINOR_SBOTSQL())
@@ -225,6 +230,8 @@ namespace LorriNo
                 SQLSaveMode = enSQLSaveMode.Global_Registre;
                 try
                 {
+                    // A source with no login goes on to the next one rather than open the prompt.
+                    if (string.IsNullOrEmpty(SQLLogin)) throw;
                     ADOcn.ConnectionString = GetConnectionString();
                     ADOcn.Open();
                 }
@@ -233,6 +240,7 @@ namespace LorriNo
                     SQLSaveMode = enSQLSaveMode.Database;
                     try
                     {
+                        if (string.IsNullOrEmpty(SQLLogin)) throw;
                         ADOcn.ConnectionString = GetConnectionString();
                         ADOcn.Open();
                     }
@@ -267,6 +275,8 @@ namespace LorriNo
                 SQLSaveMode = enSQLSaveMode.Global_Registre;
                 try
                 {
+                    // A source with no login goes on to the next one rather than open the prompt.
+                    if (string.IsNullOrEmpty(SQLLogin)) throw;
                     ADONETcn.ConnectionString = GetConnectionString();
                     ADONETcn.Open();
                 }
@@ -275,6 +285,7 @@ namespace LorriNo
                     SQLSaveMode = enSQLSaveMode.Database;
                     try
                     {
+                        if (string.IsNullOrEmpty(SQLLogin)) throw;
                         ADONETcn.ConnectionString = GetConnectionString();
                         ADONETcn.Open();
                     }
@@ -458,7 +469,7 @@ namespace LorriNo
                 odrLR.Close();
             }
             try {
-                return Conversions.ToString(t[pStrObjectString.ToUpper()]);
+                return t[pStrObjectString.ToUpper()].ToString();
             }
             catch(Exception ex)
             {

@@ -45,7 +45,11 @@ namespace SAPbobsCOM
         public int VisualOrder { get { return L.IndexOf(C); } }
         public UserFields UserFields { get { return C.UserFields; } }
         public int Count { get { return L.Count; } }
-        public void SetCurrentLine(int LineNum) { _Cur = LineNum; }
+        public void SetCurrentLine(int LineNum)
+        {
+            if (LineNum < 0 || LineNum >= L.Count) throw new ArgumentOutOfRangeException("LineNum", "Ligne " + LineNum + " inexistante");
+            _Cur = LineNum;
+        }
         public void Add() { L.Add(NewLine()); _Cur = L.Count - 1; }
         public void Delete() { if (_Cur < L.Count) L.RemoveAt(_Cur); }
     }
@@ -71,13 +75,15 @@ namespace SAPbobsCOM
         public int Add() { return Save(true); }
         public int Update() { return Save(false); }
 
-        // As the server does: every item must be in OITM, a line whose item has a sales bill of
-        // materials (ITT1) becomes iSalesTree and, on Add, its components follow it as iIngredient lines.
+        // As the server does: a line left without an item is not created, every other item must be in
+        // OITM, a line whose item has a sales bill of materials (ITT1) becomes iSalesTree and, on Add,
+        // its components follow it as iIngredient lines.
         private int Save(bool pAdd)
         {
             List<Document_Lines.Line> l = new List<Document_Lines.Line>();
             foreach (Document_Lines.Line d in Lines.L)
             {
+                if (d.ItemCode == "") continue;
                 if (_co.Query("SELECT ItemCode FROM OITM WHERE ItemCode = @p0", d.ItemCode).EoF)
                     return _co.Error(-10, "[" + _Lines + ".ItemCode][ligne " + (l.Count + 1) + "] Article '" + d.ItemCode + "' inexistant");
                 l.Add(d);
@@ -92,6 +98,7 @@ namespace SAPbobsCOM
                     l.Add(c);
                 }
             }
+            if (l.Count == 0) return _co.Error(-5002, "Le document doit contenir au moins une ligne");
             if (pAdd)
             {
                 DocEntry = Convert.ToInt32(_co.Query("SELECT IFNULL(MAX(DocEntry), 0) + 1 FROM " + _Head).Fields.Item(0).Value);

@@ -67,6 +67,16 @@ namespace SBOTools.Tests
         }
 
         [Fact]
+        public void AddRealignsTheDocumentWhenTheServerCreatesFewerLinesThanSaved()
+        {
+            Assert.Equal(0, S.DI.Documents.Add(Quotation("A1", "")));
+            Assert.Equal("A1:1.0:10.0:0", Lines(S.SBOcomp.GetNewObjectKey()));
+            Assert.Equal(0, S.DI.Documents.Add(Quotation("KIT", "")));
+            Assert.False(S.SBOcomp.InTransaction);
+            Assert.Equal("KIT:1.0:10.0:2 K1:2.0:0.0:5 K2:1.0:0.0:5", Lines(S.SBOcomp.GetNewObjectKey()));
+        }
+
+        [Fact]
         public void AddWithAnUnknownItemRollsBackAndReturnsTheDIError()
         {
             string before = S.GetSelect("SELECT COUNT(*) FROM OQUT");

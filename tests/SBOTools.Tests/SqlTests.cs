@@ -155,6 +155,15 @@ namespace SBOTools.Tests
         }
 
         [Fact]
+        public void InAutoModeALoginTypedAtThePromptReplacesTheOneInTheRegistry()
+        {
+            Store(Mode.Global_Registre, "old", "oldpw");
+            string shown;
+            Assert.Contains("User ID=sa;Password=secret;", Answer(() => S.GetConnectionString(true), "sa", "secret", true, out shown));
+            Assert.Equal("sa/secret", Read(Mode.Database));
+        }
+
+        [Fact]
         public void CancellingAForcedDialogKeepsTheStoredValues()
         {
             Store(Mode.Auto, "sa", "secret");

@@ -44,11 +44,10 @@ namespace SBOTools.Tests
         }
 
         [Fact]
-        public void AddListensToItsFormTypeWhenSeveralFiltersAreSet()
+        public void AddListensToItsFormTypeWhenFiltersAreSet()
         {
             var filters = S.SBOapp.GetFilter();
             filters.Add(BoEventTypes.et_ITEM_PRESSED).AddEx("1");
-            filters.Add(BoEventTypes.et_MENU_CLICK).AddEx("1");
             S.SBOapp.SetFilter(filters);
             try
             {
