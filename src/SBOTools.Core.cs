@@ -26,8 +26,8 @@ namespace LorriNo
         /// </summary>
         public static string LastErrorString = "";
         // Caches de GetObjectTypeFromStrings et GetObjectKeyFromStrings
-        private static Hashtable t;
-        private static Hashtable u;
+        private static Hashtable htObjectTypes;
+        private static Hashtable htObjectKeys;
 
         /// <summary>
         /// Formulaires du client SAP Business One
@@ -230,7 +230,7 @@ namespace LorriNo
         public partial class UI
         {
             // Drapeau de gestion des pickers lu par SBOapp_ItemEvent
-            private static bool ab = true;
+            private static bool _ManagePickers = true;
 
             internal static void AddEventHandlers()
             {

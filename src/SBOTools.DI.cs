@@ -423,15 +423,15 @@ namespace LorriNo
         /// <returns></returns>
         private static string GetSharedDirectoryVer(string SharedDirectory, string AppName = null)
         {
-            string rs = "0";
+            string strVer = "0";
             try
             {
                 // A missing or unreadable .ver file is treated as version "0", so any other
                 // version number triggers a publish.
-                rs = IXVINOR_ClassLib.Objets.FileRead(GetFileVerName(SharedDirectory, AppName), false);
+                strVer = IXVINOR_ClassLib.Objets.FileRead(GetFileVerName(SharedDirectory, AppName), false);
             }
-            catch (Exception ex) { rs = "0"; }
-            return rs;
+            catch (Exception ex) { strVer = "0"; }
+            return strVer;
         }
         private static string GetFileVerName(string SharedDirectory, string AppName = null)
         {
@@ -509,9 +509,9 @@ namespace LorriNo
                         }
                     }
 
-                    foreach (object src_loopVariable in FilesList)
+                    foreach (object oFile in FilesList)
                     {
-                        src = Conversions.ToString(src_loopVariable);
+                        src = Conversions.ToString(oFile);
                         fileName = src.Replace("/", "\\");
                         //5- extraire le nom du fichier
                         fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
@@ -562,11 +562,10 @@ namespace LorriNo
             // assembly when there is no entry assembly.
             if (LocalDirectory == null) { LocalDirectory = System.IO.Path.GetDirectoryName((Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location); }
             
-            string file, abs;
+            string file;
             // Only top-level files of the shared folder are copied; subfolders are ignored.
-            foreach(string tabs in System.IO.Directory.GetFiles(SharedDirectory))
+            foreach(string abs in System.IO.Directory.GetFiles(SharedDirectory))
             {
-                abs = tabs;
                 file = abs.Replace("/", "\\");
                 file = file.Substring(file.LastIndexOf("\\") + 1);
                 //le fichier *.ver n'est pas recopié dans le répertoire local

@@ -51,7 +51,7 @@ namespace LorriNo
 									pVal = (ItemEvent)oEvent;
 
 									  //// FORMS - MANAGE PICKERS EVENTS
-									if (ab)
+									if (_ManagePickers)
 									{
 										// The picker target is kept only if the form handler did
 										// not cancel the event. It is used on the next form
@@ -75,7 +75,7 @@ namespace LorriNo
 							else
 							{
 									//// #################### FORMS - MANAGE AFTER ACTION ####################
-									if (ab)
+									if (_ManagePickers)
 									{
 										if (pVal.EventType == SAPbouiCOM.BoEventTypes.et_PICKER_CLICKED)
 										{
@@ -512,9 +512,9 @@ namespace LorriNo
 				/// <param name="pAppend">Ajoute les données si vrai</param>
 				public static void LoadValidValuesByXML(string pFormUID, string pItemUID, string pReqSql, bool pAppend = false)
 				{
-					string strSQL;
+					string strValue;
 					string strDescription;
-					string strSQLErr; // Resultat d'une execution de requete via le moteur LoadBatchActions
+					string strBatchResults; // Resultat d'une execution de requete via le moteur LoadBatchActions
 					SAPbobsCOM.Recordset oRcsData;
 					bool blnFlagDescription;
 
@@ -544,7 +544,7 @@ namespace LorriNo
 					//Genere les valeurs XML
 					while (!oRcsData.EoF)
 					{
-						strSQL = Conversions.ToString(oRcsData.Fields.Item(0).Value);
+						strValue = Conversions.ToString(oRcsData.Fields.Item(0).Value);
 
 						//Si presence d'une seconde colonne = Description/
 						if (blnFlagDescription)
@@ -557,7 +557,7 @@ namespace LorriNo
 						}
 						// Values and descriptions are passed through StrCleanXML before they go
 						// into the attributes.
-						strXML += "<ValidValue value=\"" + Objets.StrCleanXML(strSQL) + "\" description=\"" + Objets.StrCleanXML(strDescription) + "\" />";
+						strXML += "<ValidValue value=\"" + Objets.StrCleanXML(strValue) + "\" description=\"" + Objets.StrCleanXML(strDescription) + "\" />";
 
 						//Ligne suivante...
 						oRcsData.MoveNext();
@@ -573,13 +573,13 @@ namespace LorriNo
 					//Charge les valeurs de la combobox
 					UI.SBOApp.LoadBatchActions(ref strXML);
 					// The batch result is read right after the load, so it reports this batch.
-					strSQLErr = UI.SBOApp.GetLastBatchResults();
+					strBatchResults = UI.SBOApp.GetLastBatchResults();
 
 					//utilise le retour comme info
-					if (strSQLErr.Replace(" ", "").Contains("<result><errors/></result>") == false)
+					if (strBatchResults.Replace(" ", "").Contains("<result><errors/></result>") == false)
 					{
 						Objets.FileWrite(System.Environment.GetEnvironmentVariable("TEMP") + "\\dbg_LoadValidValues_" + Objets.CleanNomChamp(pItemUID) + ".xml", strXML);
-						throw ( new Exception("Une erreur s'est produite lors du chargement des valeurs de la combobox " + pItemUID + "\r\n\r\nDétails : \r\n" + strSQLErr));
+						throw ( new Exception("Une erreur s'est produite lors du chargement des valeurs de la combobox " + pItemUID + "\r\n\r\nDétails : \r\n" + strBatchResults));
 					}
 
 				}
@@ -592,7 +592,7 @@ namespace LorriNo
 				/// <param name="pAppend">Ajoute les données si vrai</param>
 				public static void LoadValidValuesByInLine(SAPbouiCOM.ComboBox pCB, string pReqSql, bool pAppend = false)
 				{
-					string strSQL;
+					string strValue;
 					SAPbobsCOM.Recordset oRcsData;
 					bool blnFlagDescription;
 
@@ -612,16 +612,16 @@ namespace LorriNo
 					while (  !oRcsData.EoF)
 					{
 						//Si presence d'une seconde colonne = Description/
-						strSQL = Conversions.ToString(oRcsData.Fields.Item(0).Value);
+						strValue = Conversions.ToString(oRcsData.Fields.Item(0).Value);
 						if (blnFlagDescription)
 						{
 							// Values are added one at a time through the UI API, with no batch
 							// XML.
-							pCB.ValidValues.Add(strSQL, Conversions.ToString(oRcsData.Fields.Item(1).Value));
+							pCB.ValidValues.Add(strValue, Conversions.ToString(oRcsData.Fields.Item(1).Value));
 						}
 						else
 						{
-							pCB.ValidValues.Add(strSQL, strSQL);
+							pCB.ValidValues.Add(strValue, strValue);
 						}
 						//Ligne suivante...
 						oRcsData.MoveNext();

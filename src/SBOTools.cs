@@ -61,8 +61,9 @@ namespace LorriNo
                     // Database and Auto both write to the table while the company is connected,
                     // and fall back to the global registry otherwise. Auto also writes the local
                     // registry, which its getter reads first.
-                    case var case3 when case3 == SBOTools.enSQLSaveMode.Database || case3 == SBOTools.enSQLSaveMode.Auto:
-                        if (case3 == SBOTools.enSQLSaveMode.Auto)
+                    case SBOTools.enSQLSaveMode.Database:
+                    case SBOTools.enSQLSaveMode.Auto:
+                        if (SBOTools.SQLSaveMode == SBOTools.enSQLSaveMode.Auto)
                             IXVINOR_ClassLib.Objets.LocalSaveSetting(MyProject.Application.Info.ProductName, "AuthSQL", "User", value);
                         if (SBOcomp != null && SBOcomp.Connected)
                         {
@@ -150,9 +151,10 @@ namespace LorriNo
                     case SBOTools.enSQLSaveMode.Local_Registre:
                         IXVINOR_ClassLib.Objets.LocalSaveSetting(MyProject.Application.Info.ProductName, "AuthSQL", "Password", IXVINOR_ClassLib.Objets.StrCrypt(value, Conversions.ToString(Key)));
                         break;
-                    case var case1 when case1 == enSQLSaveMode.Database || case1 == enSQLSaveMode.Auto:
+                    case enSQLSaveMode.Database:
+                    case enSQLSaveMode.Auto:
                         // Auto also writes the local registry, which its getter reads first.
-                        if (case1 == enSQLSaveMode.Auto)
+                        if (SQLSaveMode == enSQLSaveMode.Auto)
                             IXVINOR_ClassLib.Objets.LocalSaveSetting(MyProject.Application.Info.ProductName, "AuthSQL", "Password", IXVINOR_ClassLib.Objets.StrCrypt(value, Conversions.ToString(Key)));
                         if (SBOcomp != null && SBOcomp.Connected)
                         {
@@ -449,11 +451,11 @@ namespace LorriNo
 
         public static string GetObjectTypeFromStrings(string pStrObjectString)
         {
-            // The map is built once and cached in t. Descriptions are uppercased, so lookups
+            // The map is built once and cached in htObjectTypes. Descriptions are uppercased, so lookups
             // ignore case, and two lines with the same description make Add throw.
-            if (t == null)
+            if (htObjectTypes == null)
             {
-                t = new Hashtable();
+                htObjectTypes = new Hashtable();
 
                 string str;
                 System.IO.StreamReader odrLR = new System.IO.StreamReader(GetEmbeddedFile("resObjectTypesNames.txt"));
@@ -462,14 +464,14 @@ namespace LorriNo
                 while (!string.IsNullOrEmpty(str))
                 {
                     string[] pInfoStr = str.Split(';');
-                    t.Add(pInfoStr[1].ToUpper(), pInfoStr[0]);
+                    htObjectTypes.Add(pInfoStr[1].ToUpper(), pInfoStr[0]);
 
                     str = odrLR.ReadLine();
                 }
                 odrLR.Close();
             }
             try {
-                return t[pStrObjectString.ToUpper()].ToString();
+                return htObjectTypes[pStrObjectString.ToUpper()].ToString();
             }
             catch(Exception ex)
             {
@@ -478,11 +480,11 @@ namespace LorriNo
         }
         public static string GetObjectKeyFromStrings(string pStrObjectString, string pStrObjectKey)
         {
-            // The map is cached in u, keyed by object type. Each value joins the third field (a
+            // The map is cached in htObjectKeys, keyed by object type. Each value joins the third field (a
             // table suffix) and the fourth field (a 0/1 flag) with "|".
-            if (u == null)
+            if (htObjectKeys == null)
             {
-                u = new Hashtable();
+                htObjectKeys = new Hashtable();
 
                 string str;
                 System.IO.StreamReader odrLR = new System.IO.StreamReader(GetEmbeddedFile("resObjectTypesNames.txt"));
@@ -491,7 +493,7 @@ namespace LorriNo
                 while (!string.IsNullOrEmpty(str))
                 {
                     string[] pInfoStr = str.Split(';');
-                    u.Add(pInfoStr[0], pInfoStr[2] + "|" + pInfoStr[3]);
+                    htObjectKeys.Add(pInfoStr[0], pInfoStr[2] + "|" + pInfoStr[3]);
 
                     str = odrLR.ReadLine();
                 }
@@ -499,14 +501,14 @@ namespace LorriNo
             }
             try
             {
-                string pKey = u[pStrObjectString].ToString().Split('|')[1];
+                string pKey = htObjectKeys[pStrObjectString].ToString().Split('|')[1];
                 // A flag of 1 means the key given is a DocNum, which is turned into a DocEntry by
                 // querying "O" plus the suffix; for example, suffix ABC reads OABC. A flag of 0
                 // returns the key unchanged.
                 if (pKey.CompareTo(Conversions.ToString(1))== 0)
                 {
                     // Conversions.ToLong makes a non-numeric key throw before the query is built.
-                    return GetSelect("SELECT DocEntry FROM O" + u[pStrObjectString].ToString().Split('|')[0] + " WHERE DocNum = " + Conversions.ToLong(pStrObjectKey).ToString());
+                    return GetSelect("SELECT DocEntry FROM O" + htObjectKeys[pStrObjectString].ToString().Split('|')[0] + " WHERE DocNum = " + Conversions.ToLong(pStrObjectKey).ToString());
                 }
                 else if (pKey.CompareTo(Conversions.ToString(0))== 0)
                 {
@@ -600,15 +602,15 @@ namespace LorriNo
                 EventFilter oFilter = null;
                 EventFilters oFilters;
                 System.IO.StreamReader odrFld;
-                Application pSBOApp;
+                Application oSBOApp;
 
                 if (pSboApp != null)
                 {
-                    pSBOApp = pSboApp;
+                    oSBOApp = pSboApp;
                 }
                 else
                 {
-                    pSBOApp = UI.SBOApp;
+                    oSBOApp = UI.SBOApp;
                 }
 
                 // Instantiate the variables
@@ -640,7 +642,7 @@ namespace LorriNo
                 
                 // The whole collection is passed at once, so the filters in the file define the
                 // full set applied.
-                pSBOApp.SetFilter(oFilters);
+                oSBOApp.SetFilter(oFilters);
 
                 // Close the input file
                 odrFld.Close();
