@@ -135,7 +135,7 @@ namespace LorriNo
                         {
                             // The refresh trigger field is set only when OnUpdatedItem is given;
                             // ByField is tYES only when Col is null.
-                            objFS.ByField = (SAPbobsCOM.BoYesNoEnum)(Col==null ? SAPbobsCOM.BoYesNoEnum.tYES : SAPbobsCOM.BoYesNoEnum.tNO);
+                            objFS.ByField = Col==null ? SAPbobsCOM.BoYesNoEnum.tYES : SAPbobsCOM.BoYesNoEnum.tNO;
                             objFS.Refresh = SAPbobsCOM.BoYesNoEnum.tYES;
                             objFS.FieldID = OnUpdatedItem;
                         }
@@ -264,7 +264,7 @@ namespace LorriNo
                         {
                             // Before rollback the realigned document that failed is written to
                             // errdoc.xml in the TEMP folder.
-                            SAPbobsCOM.Documents doc4 = doc; string fichier = System.Environment.GetEnvironmentVariable("TEMP") + "\\errdoc.xml"; doc4.SaveXML(ref fichier);
+                            string fichier = System.Environment.GetEnvironmentVariable("TEMP") + "\\errdoc.xml"; doc.SaveXML(ref fichier);
                             if (TransactionStarted) { SBOcomp.EndTransaction(SAPbobsCOM.BoWfTransOpt.wf_RollBack); }
                             ReleaseComObject(docsrc); ReleaseComObject(doc);
                             return lrt;
@@ -476,9 +476,7 @@ namespace LorriNo
                     // underscores, for example "2.1.3" gives Save_2_1_3. The same backup folder is
                     // used again on later runs.
                     System.IO.Directory.CreateDirectory(SharedDirectory + "\\Save_" + VersionNumber.Replace(".", "_") + "\\");
-                    var _with1 = liSharedDirectory;
-                    
-                    for (i = 0; i <= _with1.Length - 1; i += 1)
+                    for (i = 0; i <= liSharedDirectory.Length - 1; i += 1)
                     {
                         directory = liSharedDirectory[i].Replace("/", "\\");
                         // Subfolders are moved, not copied, into the backup, so the shared folder
@@ -487,9 +485,7 @@ namespace LorriNo
                         System.IO.Directory.Move(liSharedDirectory[i], SharedDirectory + "\\Save_" + VersionNumber.Replace(".", "_") + "\\" + directory.Substring(directory.LastIndexOf("\\") + 1));
                     }
 
-                    var _with2 = liFiles;
-
-                    for (i = 0; i <= _with2.Length - 1; i += 1)
+                    for (i = 0; i <= liFiles.Length - 1; i += 1)
                     {
                         tmp = liFiles[i].Replace("/", "\\");
                         // The comparison is exact string equality with the path built from
@@ -513,9 +509,9 @@ namespace LorriNo
                     {
                         src = Conversions.ToString(oFile);
                         fileName = src.Replace("/", "\\");
-                        //5- extraire le nom du fichier
+                        //extraire le nom du fichier
                         fileName = fileName.Substring(fileName.LastIndexOf("\\") + 1);
-                        //6- Copier le fichier à son nouvelle emplacement
+                        //Copier le fichier à son nouvelle emplacement
                         if (System.IO.File.Exists(SharedDirectory + "\\" + fileName))
                         {
                             //Si en testant le repertoire partagé versionné, le fichier en question est présent, alors on Doit demander l'actualisation, 
@@ -534,7 +530,7 @@ namespace LorriNo
                         }
                         else
                         {
-                            //7- Overwrite true
+                            //Overwrite true
                             System.IO.File.Copy(src, SharedDirectory + "\\" + fileName, true);
                         }
                     }

@@ -34,10 +34,9 @@ namespace LorriNo
 			{
 				try
 				{
-					var with_1 = UI.Forms.htForms;
-					if (with_1.ContainsKey(FormUID))
+					if (UI.Forms.htForms.ContainsKey(FormUID))
 					{
-							var MyForm = (clsSBOForms)with_1[FormUID];
+							var MyForm = (clsSBOForms)UI.Forms.htForms[FormUID];
 							SAPbouiCOM.Items Items = MyForm.SBOForm.Items;
 							if (pVal.BeforeAction)
 							{
@@ -58,13 +57,10 @@ namespace LorriNo
 										// activation.
 										if (BubbleEvent && pVal.EventType == SAPbouiCOM.BoEventTypes.et_PICKER_CLICKED)
 										{
-											{
-												var with_2 = MyForm;
-												with_2.PickerClicked = true;
-												with_2.PickerClicked_ItemUID = pVal.ItemUID;
-												with_2.PickerClicked_ColUID = pVal.ColUID;
-												with_2.PickerClicked_Row = pVal.Row;
-											}
+											MyForm.PickerClicked = true;
+											MyForm.PickerClicked_ItemUID = pVal.ItemUID;
+											MyForm.PickerClicked_ColUID = pVal.ColUID;
+											MyForm.PickerClicked_Row = pVal.Row;
 										}
 
 									}
@@ -84,16 +80,14 @@ namespace LorriNo
 										}
 										else if (pVal.EventType == SAPbouiCOM.BoEventTypes.et_FORM_ACTIVATE && MyForm.PickerClicked)
 										{
-											var MyFormTemp = MyForm;
-
 											try
 											{
-												object oTempItem = Items.Item(MyFormTemp.PickerClicked_ItemUID).Specific;
+												object oTempItem = Items.Item(MyForm.PickerClicked_ItemUID).Specific;
 												// The value is copied only when the item is data
 												// bound and its TableName is empty, which means a
 												// user data source. Items bound to a table, or not
 												// bound at all, are skipped.
-												if (!Conversions.ToBoolean(!Conversions.ToBoolean(NewLateBinding.LateGet(NewLateBinding.LateGet(oTempItem, null, "DataBind", new object[] {}, null, null, null), null, "DataBound", new object[] {}, null, null, null)) || !Conversions.ToBoolean(Operators.ConditionalCompareObjectEqual(NewLateBinding.LateGet(NewLateBinding.LateGet(oTempItem, null, "DataBind", new object[] {}, null, null, null), null, "TableName", new object[] {}, null, null, null), "", false))))
+												if (Conversions.ToBoolean(NewLateBinding.LateGet(NewLateBinding.LateGet(oTempItem, null, "DataBind", new object[] {}, null, null, null), null, "DataBound", new object[] {}, null, null, null)) && Conversions.ToBoolean(Operators.ConditionalCompareObjectEqual(NewLateBinding.LateGet(NewLateBinding.LateGet(oTempItem, null, "DataBind", new object[] {}, null, null, null), null, "TableName", new object[] {}, null, null, null), "", false)))
 												{
 													MyForm.SBOForm.DataSources.UserDataSources.Item(NewLateBinding.LateGet(NewLateBinding.LateGet(oTempItem, null, "DataBind", new object[] {}, null, null, null), null, "Alias", new object[] {}, null, null, null)).ValueEx = Conversions.ToString(NewLateBinding.LateGet(oTempItem, null, "Value", new object[] {}, null, null, null));
 												}
@@ -102,20 +96,16 @@ namespace LorriNo
 											}
 											catch (Exception ex)
 											{
-												ProjectData.SetProjectError(ex);
-												var ex2 = ex;
 												// A failed copy is dropped on purpose so that
 												// PickerEvent below still fires.
-												ProjectData.ClearProjectError();
 											}
 											// PickerEvent fires on the first activation after the
 											// picker, whether or not the value copy worked. The
 											// row is passed as a string.
-											MyFormTemp.PickerEvent(MyFormTemp.PickerClicked_ItemUID, MyFormTemp.PickerClicked_ColUID, Conversions.ToString(MyFormTemp.PickerClicked_Row));
+											MyForm.PickerEvent(MyForm.PickerClicked_ItemUID, MyForm.PickerClicked_ColUID, Conversions.ToString(MyForm.PickerClicked_Row));
 											// Clearing the flag makes later activations of this
 											// form skip the picker handling.
-											MyFormTemp.PickerClicked = false;
-											MyFormTemp = null;
+											MyForm.PickerClicked = false;
 										}
 									}
 
@@ -142,7 +132,7 @@ namespace LorriNo
 								if (pVal.BeforeAction && BubbleEvent != false)
 								{
 									//// Gestion du OK (Ajouter ou Mettre à Jour)
-									if (Operators.CompareString(pVal.ItemUID, "1", false) == 0 && pVal.EventType == SAPbouiCOM.BoEventTypes.et_ITEM_PRESSED)
+									if (pVal.ItemUID == "1" && pVal.EventType == SAPbouiCOM.BoEventTypes.et_ITEM_PRESSED)
 									{
 
 										// This only runs before the action, for button "1" and
@@ -179,7 +169,7 @@ namespace LorriNo
 														// outer handler and shown on the status bar.
 														BubbleEvent = false;
 														//Libere le message et le log precisément
-														if (Operators.CompareString(LastErrorString, "", false) != 0)
+														if (!string.IsNullOrEmpty(LastErrorString))
 														{
 															// LastErrorString is preferred when it is not empty;
 															// otherwise the DI API's last error is shown.
@@ -213,16 +203,16 @@ namespace LorriNo
 										switch                         (pVal.EventType)
 											{
 											case SAPbouiCOM.BoEventTypes.et_ITEM_PRESSED:
-												if (Operators.CompareString(pVal.ItemUID, "1", false) == 0)
+												if (pVal.ItemUID == "1")
 												{
 													//Lors du premier événement "OK", Autosearch et si le formulaire actif est notre formulaire
-													if (MyForm.SBOForm.Mode == SAPbouiCOM.BoFormMode.fm_FIND_MODE && Operators.CompareString(SBOApp.Forms.ActiveForm.UniqueID, FormUID, false) == 0 && MyForm.AutoManage.AutoSearch)
+													if (MyForm.SBOForm.Mode == SAPbouiCOM.BoFormMode.fm_FIND_MODE && SBOApp.Forms.ActiveForm.UniqueID == FormUID && MyForm.AutoManage.AutoSearch)
 													{
 														// The key item is cast to EditText, so the key field
 														// must be an edit text. An empty key shows a status
 														// message instead of loading.
-														string strKeyValue = Conversions.ToString(((EditText)Items.Item(MyForm.AutoManage.KeyField_ItemName).Specific).Value);
-														if (Operators.CompareString(strKeyValue, "", false) != 0)
+														string strKeyValue = ((EditText)Items.Item(MyForm.AutoManage.KeyField_ItemName).Specific).Value;
+														if (!string.IsNullOrEmpty(strKeyValue))
 														{
 															MyForm.AutoManage.Load(strKeyValue);
 														}
@@ -236,11 +226,11 @@ namespace LorriNo
 											case SAPbouiCOM.BoEventTypes.et_FORM_ACTIVATE:
 												//Recherche automatique
 												//Lors du premier événement "OK" Autosearch et si le formulaire actif est notre formulaire
-												if (MyForm.AutoManage.AutoSearch && MyForm.SBOForm.Mode == SAPbouiCOM.BoFormMode.fm_FIND_MODE && Operators.CompareString(MyForm.SBOForm.ActiveItem, MyForm.AutoManage.KeyField_ItemName, false) == 0)
+												if (MyForm.AutoManage.AutoSearch && MyForm.SBOForm.Mode == SAPbouiCOM.BoFormMode.fm_FIND_MODE && MyForm.SBOForm.ActiveItem == MyForm.AutoManage.KeyField_ItemName)
 												{
 													// Unlike the button path, an empty key is passed to
 													// Load here.
-													string strKeyValue = Conversions.ToString(((EditText)Items.Item(MyForm.AutoManage.KeyField_ItemName).Specific).Value);
+													string strKeyValue = ((EditText)Items.Item(MyForm.AutoManage.KeyField_ItemName).Specific).Value;
 													MyForm.AutoManage.Load(strKeyValue);
 												}
 												//Gestion des affiche des méthodes FIRST PREV NEXT LAST
@@ -254,12 +244,9 @@ namespace LorriNo
 
 					}
 				}
-				catch (Exception exc)
+				catch (Exception ex)
 				{
-					ProjectData.SetProjectError(exc);
-					var ex = exc;
 					SetStatusBarMessage(My.MyProject.Application.Info.ProductName + " : SBOapp_ItemEvent : " + ex.Message + " (Détails: FormType=" + pVal.FormTypeEx.ToString() + ",FormUID=" + pVal.FormUID.ToString() + ",ItemUID=" + pVal.ItemUID.ToString() + ",Evt=" + pVal.EventType.ToString() + " " + ex.StackTrace + ")", SAPbouiCOM.BoMessageTime.bmt_Short, true);
-					ProjectData.ClearProjectError();
 				}
 			}
 
@@ -285,10 +272,9 @@ namespace LorriNo
 						FormUID = SBOApp.Forms.ActiveForm.UniqueID;
 					}
 
-					var with_1 = UI.Forms.htForms;
-					if (with_1.ContainsKey(FormUID))
+					if (UI.Forms.htForms.ContainsKey(FormUID))
 					{
-						var MyForm = (clsSBOForms)with_1[FormUID];
+						var MyForm = (clsSBOForms)UI.Forms.htForms[FormUID];
 						object oEvent = pVal;
 						// The form handler runs first and can cancel the automatic new and browse
 						// actions below.
@@ -397,7 +383,7 @@ namespace LorriNo
 
 					// An empty table name leaves AutoManage unset. The "@", "[" and "]" characters
 					// are stripped, so "[@TBL]" becomes "TBL".
-					if (Operators.CompareString(pAutoManageUserTable, "", false) != 0)
+					if (!string.IsNullOrEmpty(pAutoManageUserTable))
 					{
 						//Add the management of DataBrowser
 						pForm.AutoManage = new clsSBOForms.clsAutoManage(pForm, pAutoManageUserTable.Replace("@", "").Replace("[", "").Replace("]", ""), pAutoManageUserTableKeyField);
@@ -424,7 +410,7 @@ namespace LorriNo
 							if (EventFilters.Count > 0)
 							{
 								var RefEventFilter = EventFilters.Add(SAPbouiCOM.BoEventTypes.et_ALL_EVENTS);
-								RefEventFilter.AddEx(Conversions.ToString(strFormTypeEx));
+								RefEventFilter.AddEx(strFormTypeEx);
 								UI.SBOApp.SetFilter(EventFilters);
 							}
 							//You can't remove a element of a collection so if you want delete just filter this time
@@ -467,7 +453,7 @@ namespace LorriNo
 					_FormsCount += 1;
 
 					//If FormUID is empty, generate an unique ID
-					if (Operators.CompareString(FormUID, "", false) == 0)
+					if (string.IsNullOrEmpty(FormUID))
 					{
 						// The generated UID is the form's FormType followed by the counter.
 						FormUID = xmlFormDoc.SelectSingleNode("/Application/forms/action/form/@FormType").Value + _FormsCount;
@@ -530,7 +516,7 @@ namespace LorriNo
 					if (!pAppend)
 					{
 						//Sinon vide les valeurs de la combobox
-						ComboBox.Clear((SAPbouiCOM.ComboBox)((SAPbouiCOM.ComboBox)SBOforms.Item(pFormUID).Items.Item(pItemUID).Specific));
+						ComboBox.Clear((SAPbouiCOM.ComboBox)SBOforms.Item(pFormUID).Items.Item(pItemUID).Specific);
 					}
 
 					string strXML;

@@ -130,13 +130,11 @@ namespace LorriNo
                 // GetConnectionString treats like a missing login.
                 try
                 {
-                    string _SQLPassword = IXVINOR_ClassLib.Objets.StrDecrypt(pPass, Conversions.ToString(Key));
-                    return _SQLPassword;
+                    return IXVINOR_ClassLib.Objets.StrDecrypt(pPass, Conversions.ToString(Key));
                 }
                 catch(Exception ex)
                 {
-                   string _SQLPassword = "";
-                   return _SQLPassword;
+                   return "";
                 }
                 
             }
@@ -505,12 +503,12 @@ namespace LorriNo
                 // A flag of 1 means the key given is a DocNum, which is turned into a DocEntry by
                 // querying "O" plus the suffix; for example, suffix ABC reads OABC. A flag of 0
                 // returns the key unchanged.
-                if (pKey.CompareTo(Conversions.ToString(1))== 0)
+                if (pKey.CompareTo("1")== 0)
                 {
                     // Conversions.ToLong makes a non-numeric key throw before the query is built.
                     return GetSelect("SELECT DocEntry FROM O" + htObjectKeys[pStrObjectString].ToString().Split('|')[0] + " WHERE DocNum = " + Conversions.ToLong(pStrObjectKey).ToString());
                 }
-                else if (pKey.CompareTo(Conversions.ToString(0))== 0)
+                else if (pKey.CompareTo("0")== 0)
                 {
                     return pStrObjectKey;
                 }
