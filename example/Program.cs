@@ -33,20 +33,20 @@ class Program
         Form f = oVilles.SBOForm;
         Console.WriteLine("Formulaire '" + f.Title + "' ouvert : " + f.UniqueID);
 
-        SBOTools.SBOapp.ActivateMenuItem("1282");
+        SBOTools.SBOapp.ActivateMenuItem(SBOTools.MenuStrings.MenuNouveau);
         Edit(f, "3").Value = "PAR";
         Edit(f, "4").Value = "Paris";
         Edit(f, "5").Value = "France";
         f.Items.Item("1").Click();
         Console.WriteLine("Enregistré : " + SBOTools.GetSelect("SELECT Code || ' ' || Name || ' (' || U_Pays || ')' FROM [@EX_VILLES]"));
 
-        SBOTools.SBOapp.ActivateMenuItem("1281");
+        SBOTools.SBOapp.ActivateMenuItem(SBOTools.MenuStrings.MenuCherche);
         Edit(f, "5").Value = "France";
         f.Items.Item("1").Click();
         Console.WriteLine("Trouvé par le pays : " + Edit(f, "3").Value + " " + Edit(f, "4").Value);
 
-        SBOTools.SBOapp.ActivateMenuItem("1282");
-        SBOTools.SBOapp.ActivateMenuItem("1291");
+        SBOTools.SBOapp.ActivateMenuItem(SBOTools.MenuStrings.MenuNouveau);
+        SBOTools.SBOapp.ActivateMenuItem(SBOTools.MenuStrings.MenuDernier);
         Console.WriteLine("Dernier enregistrement : " + Edit(f, "3").Value + " " + Edit(f, "4").Value + " (mode " + f.Mode + ")");
 
         Console.WriteLine("Type d'objet 'Devis' : " + SBOTools.GetObjectTypeFromStrings("Devis"));

@@ -288,10 +288,10 @@ namespace LorriNo
 								switch                 (pVal.MenuUID)
 									{
 									//Database records:  Add new
-									case "1282":
+									case MenuStrings.MenuNouveau:
 									// Both menu IDs clear the form and re-enable the key field,
 									// which a save disables.
-									case "1281":
+									case MenuStrings.MenuCherche:
 										if (MyForm.AutoManage.AutoNew)
 										{
 											MyForm.AutoManage.Clear();
@@ -300,7 +300,7 @@ namespace LorriNo
 
 										break;
 									//Database records:  First record
-									case "1290":
+									case MenuStrings.MenuPremier:
 										if (MyForm.AutoManage.AutoBrowse)
 										{
 											MyForm.AutoManage.MoveFirst();
@@ -308,14 +308,14 @@ namespace LorriNo
 
 										break;
 									//Database records:  Previous record
-									case "1289":
+									case MenuStrings.MenuPrecedent:
 										if (MyForm.AutoManage.AutoBrowse)
 										{
 											MyForm.AutoManage.MovePrevious();
 										}
 										break;
 									//Database records:  Next record
-									case "1288":
+									case MenuStrings.MenuSuivant:
 										if (MyForm.AutoManage.AutoBrowse)
 										{
 											MyForm.AutoManage.MoveNext();
@@ -323,7 +323,7 @@ namespace LorriNo
 
 										break;
 									//Database records:  Last record
-									case "1291":
+									case MenuStrings.MenuDernier:
 										if (MyForm.AutoManage.AutoBrowse)
 										{
 											MyForm.AutoManage.MoveLast();

@@ -569,8 +569,8 @@ namespace LorriNo
                 SAPbobsCOM.Recordset ors = (SAPbobsCOM.Recordset)SBOcomp.GetBusinessObject(SAPbobsCOM.BoObjectTypes.BoRecordset);
                 // The fill happens only if the form that becomes active has TypeEx "149";
                 // otherwise the method returns an empty UID.
-                SBOApp.ActivateMenuItem("2049");
-                if (SBOforms.ActiveForm.TypeEx.CompareTo("149") == 0)
+                SBOApp.ActivateMenuItem(MenuStrings.MenuDevis);
+                if (SBOforms.ActiveForm.TypeEx.CompareTo(FormStrings.FormDevis) == 0)
                 {
                     Form pSBOform = SBOforms.ActiveForm;
                     pFrmDevisUID = pSBOform.UniqueID;

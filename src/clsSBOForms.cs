@@ -175,7 +175,7 @@ namespace LorriNo
             /// </summary>
             public void EnableBrowseMenus(bool pEnable)
             {
-                foreach (string pMenu in new[] { "1288", "1289", "1290", "1291" })
+                foreach (string pMenu in new[] { SBOTools.MenuStrings.MenuSuivant, SBOTools.MenuStrings.MenuPrecedent, SBOTools.MenuStrings.MenuPremier, SBOTools.MenuStrings.MenuDernier })
                     _Form.SBOForm.EnableMenu(pMenu, pEnable);
             }
         }
